@@ -47,8 +47,6 @@ namespace CV_MONITOR
             w_oda.Fill(dt);
             w_odc.Close();
 
-            grid_k.DataSource = dt;
-            
             int ri = dt.Rows.Count;
             lab_info.Text = (ri.ToString());
             this.Refresh();
@@ -69,6 +67,7 @@ namespace CV_MONITOR
             dt.Columns.Add("waluta", typeof(string));
             dt.Columns.Add("stan_akt", typeof(decimal));
             dt.Columns.Add("stat_akt", typeof(string));
+            grid_k.DataSource = dt;
 
             grid_k.Columns["indeks"].Width = 50;
             grid_k.Columns["indeks"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;

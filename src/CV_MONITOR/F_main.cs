@@ -305,6 +305,7 @@ namespace CV_MONITOR
 						conn.Open();
 						if(conn.State==System.Data.ConnectionState.Open)
 						{
+							sr5 = dk5.ToShortDateString();	// sr5 niżej staje się opisem kosztu
 							s1="SELECT COUNT(*) FROM rejestr WHERE rodzaj == 'RW' AND data>{^"+sr5+"}";
 							comm = new System.Data.OleDb.OleDbCommand(s1,conn);
 							ii = System.Convert.ToInt32(comm.ExecuteScalar());

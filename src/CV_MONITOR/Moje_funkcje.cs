@@ -14,7 +14,7 @@ namespace CV_MONITOR
     class Moje_funkcje
     {
 
-        public static void zap_linia(string pth, string plt, string tx, int tp_open)
+        public static void zap_linia(string pth, string plt, string tx, int tp_open = 0)
         {
             string nm_tx = "", in_tx = "";
             char yn = Convert.ToChar(13);

@@ -636,7 +636,7 @@ namespace CV_MONITOR
 
             if (nr_hz > 0)
             {
-                sql = "SELECT MAX(hstz_id) WHERE oddzial=? FROM hist_zl";
+                sql = "SELECT MAX(hstz_id) FROM hist_zl WHERE oddzial<>?";
                 cmd = new OleDbCommand(sql, cn);
                 cmd.Parameters.AddWithValue("oddzial", odz);
                 try
