@@ -31,6 +31,12 @@ namespace CV_MONITOR
                     return;
                 }
             }
+            else
+            {
+                p_am.Text = "w podanej lokalizacji nie znaleziono systemu WIN_MGZ...";
+                if (log == true) Moje_funkcje.zap_linia(log_pth, log_plk, "nie znaleziono systemu WIN_MGZ");
+                return;
+            }
             DataTable dt = new DataTable();
 
             string sql;
@@ -173,6 +179,7 @@ namespace CV_MONITOR
 
                             DataRow r_wyn = dt.AsEnumerable()
                             .FirstOrDefault(row => Convert.ToInt32(row["indeks"]) == ind);
+                            if (r_wyn == null) { continue; }   // indeksu nie ma w cenniku z kodem
 
                             decimal prev_stan = Convert.ToDecimal(r_wyn["stan_akt"]);
                             r_wyn["stan_akt"] = (prev_stan + rezerwacje);

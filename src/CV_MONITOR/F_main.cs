@@ -265,10 +265,10 @@ namespace CV_MONITOR
 			int ds;
 			int ps=0;
 			int nr=0;
-			float wsrd;	// Kwota z dokumentu
+			decimal wsrd;	// Kwota z dokumentu
 			string sdat="";
 			string ssdat="";
-			float wart=0;
+			decimal wart=0;
 			long nrk=0;
 			string sr2 = "";
 			string sr3 = "";
@@ -339,6 +339,11 @@ namespace CV_MONITOR
 										return;
 									}
 								}
+								else
+								{
+									p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
+									return;
+								}
 								conn = new System.Data.OleDb.OleDbConnection("Provider=VFPOLEDB.1;Data Source="+mdb);
 								dbps = new System.Data.OleDb.OleDbDataAdapter();
 								for (int j=0; j<ts.Rows.Count; j++)
@@ -350,9 +355,9 @@ namespace CV_MONITOR
 									ds = System.Convert.ToInt32(ri["kontrahent"]);	// kod kontrahenta
 									sdat = System.Convert.ToDateTime(ri["data"]).ToShortDateString();
 									nr = System.Convert.ToInt32(ri["num_ewid"]);
-									sr4 = sr3.Substring(1,17);
+									sr4 = sr3.PadRight(18).Substring(1,17);
 									nrk = 0;
-									wsrd = System.Convert.ToSingle(ri["wart_z"]);
+									wsrd = System.Convert.ToDecimal(ri["wart_z"]);
 									String dt = System.Convert.ToDateTime(ri["data"]).ToShortDateString();
 
 									String tp = 
@@ -506,6 +511,11 @@ namespace CV_MONITOR
 			pth = pth_sps;
 			pthx = pth_sps;	
 			mdb = pth+"\\SPS.DBC";
+			if (!System.IO.File.Exists(mdb))
+			{
+				p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
+				return;
+			}
 			conn = new System.Data.OleDb.OleDbConnection("Provider=VFPOLEDB.1;Data Source="+mdb);
 			conn.Open();
 			if(conn.State==System.Data.ConnectionState.Open)
@@ -513,7 +523,7 @@ namespace CV_MONITOR
 				// ustalamy ile było już dokumentów...
 				s1="SELECT MAX(id) FROM rej_kost";
 				comm = new System.Data.OleDb.OleDbCommand(s1,conn);
-				ii = System.Convert.ToInt32(comm.ExecuteScalar());
+				try {ii = System.Convert.ToInt32(comm.ExecuteScalar()); } catch {ii = 0;}
 				s1="SELECT * FROM SSZ_KOSZT WHERE id>"+ii.ToString();
 				if (serv_rodz=="MYSQL")
 				{

@@ -49,6 +49,15 @@ namespace CV_MONITOR
                return;
             }
          }
+         else
+         {
+            p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SRV...";
+            if (log)
+            {
+               Moje_funkcje.zap_linia(log_pth, log_plk, "nie znaleziono systemu WIN_SRV", 0);
+            }
+            return;
+         }
       //.........................................................................
       lab_fun.Text = "Koszty salonu - serwis";
       lab_fun.Visible = true;
@@ -165,6 +174,11 @@ namespace CV_MONITOR
                p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
                return;
             }
+         }
+         else
+         {
+            p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
+            return;
          }
          cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + win_srv);
          adapter = new OleDbDataAdapter();
@@ -489,7 +503,11 @@ namespace CV_MONITOR
       {
          cmd_str = "SELECT MAX(id) FROM rej_kost";
          cmd = new OleDbCommand(cmd_str, cnn);
-         kst_ob = Convert.ToInt32(cmd.ExecuteScalar());
+         try
+         {
+            kst_ob = Convert.ToInt32(cmd.ExecuteScalar());
+         }
+         catch { kst_ob = 0; }
 
          cmd_str = "SELECT * FROM SSZ_KOSZT WHERE id>" + kst_ob.ToString();
          //..............................

@@ -67,6 +67,7 @@ namespace CV_MONITOR.Tests
         public void MGZ_stany_magazynow_na_serwer_i_do_oddzialy()
         {
             s.ustawienia["RepTimeMGZ"] = "0";
+            s.Lokalnie("WIN_MGZ/mag_01/MGZ_01.DBC", "INSERT INTO magazyn VALUES (5, 3, 3)");   // indeks 5: w cenniku bez kodu
             s.Uruchom();
 
             Assert.Equal(7.0, Convert.ToDouble(s.Serwer("SELECT stan_1 FROM SSZ_STANY WHERE kod_prod='FO-1001'")));
@@ -108,9 +109,30 @@ namespace CV_MONITOR.Tests
         }
 
         [Fact]
+        public void SRV_od_MinZlec_bez_powtorzen_a_po_odrzuconym_zleceniu_bez_jego_wpisow()
+        {
+            s.Uruchom();
+            s.Serwer("ALTER TABLE SSZ_HSTZ ADD CONSTRAINT bez_gwarancji CHECK (typ_zlec<>'G')");
+            s.Lokalnie("WIN_SRV/SRV.DBC", "UPDATE zlecenia SET licznik=NULL WHERE zlecenie=1001");
+            s.ustawienia["RepTimeSRV"] = "0";
+            s.ustawienia["MinZlec"] = "1000";
+            s.Uruchom();
+            s.Uruchom();
+
+            Assert.Equal(1, s.Ile("SELECT COUNT(*) FROM SSZ_HSTZ WHERE oddzial='1'"));
+            Assert.Equal(1, s.Ile("SELECT COUNT(*) FROM SSZ_HSTZ WHERE zlecenie=1001 AND licznik=0"));
+            Assert.Equal(4, s.Ile("SELECT COUNT(*) FROM SSZ_HSTP"));
+        }
+
+        [Fact]
         public void KST_dokumenty_i_koszty_po_przebiegu_timera_i_przycisk_konca()
         {
             s.ustawienia["RepTimeKST"] = "1";
+            s.Lokalnie("WIN_SPS/SPS.DBC", "INSERT INTO rejestr VALUES ('FV', date('now', '-3 days'), 'FV/016/26', date('now', '-3 days'), 1000, " +
+                "datetime('now', '-3 days'), 'S00000000000007', '', 'DET', 9)");   // pozycja bez pojazdu
+            s.Lokalnie("WIN_MGZ/mag_01/MGZ_01.DBC", "INSERT INTO rejestr VALUES ('RW', 'RW/0003', date('now', '-5 days'), '', date('now', '-5 days'), 3, " +
+                "datetime('now', '-5 days'), 40, 100)");   // RW bez nadwozia
+            s.Lokalnie("WIN_MGZ/mag_01/MGZ_01.DBC", "UPDATE rejestr SET wart_z=150000.01 WHERE dokument='RW/0001'");
             Process p = s.Start();
             for (int i = 0; i < 150 && !s.Log.Contains("KST-MGZ - STOP"); i++) { Thread.Sleep(1000); }
             Koniec(p);
@@ -120,8 +142,40 @@ namespace CV_MONITOR.Tests
             Assert.Equal(5L, s.Lokalnie("WIN_SPS/SPS.DBC", "SELECT COUNT(*) FROM dok_cent"));
             Assert.Equal(2, s.Ile("SELECT COUNT(*) FROM SSZ_KOSZT WHERE transakcja LIKE '200%'"));
             Assert.Equal(2, s.Ile("SELECT COUNT(*) FROM SSZ_KOSZT WHERE transakcja LIKE '1%'"));
+            Assert.Equal(150000.01m, Convert.ToDecimal(s.Serwer("SELECT kwota FROM SSZ_KOSZT WHERE transakcja LIKE '101%'")));
             Assert.Equal(0, s.Ile("SELECT COUNT(*) FROM SSZ_KOSZT WHERE kod_sp=900"));
             Assert.Equal(5L, s.Lokalnie("WIN_SPS/SPS.DBC", "SELECT COUNT(*) FROM rej_kost"));
+        }
+
+        [Fact]
+        public void KST_pierwszy_przebieg_z_pustymi_rej_kost_i_dok_cent()
+        {
+            s.Uruchom();
+            foreach (string t in new[] { "rejestr", "dok_cent", "rej_kost" }) { s.Lokalnie("WIN_SPS/SPS.DBC", "DELETE FROM " + t); }
+            s.Serwer("INSERT INTO SSZ_DOKS (data, rodzaj, dokument, transakcja, wartosc, oddzial, vin) VALUES (NOW(), 'FV', 'FV/100/26', 'S00000000000100', 70000, '2', '" + VIN1 + "')");
+            s.ustawienia["RepTimeKST"] = "1";
+            s.ustawienia["SRV_KST"] = "0300";
+            s.ustawienia["MGZ_KST"] = "0300";
+            Process p = s.Start();
+            for (int i = 0; i < 150 && !s.Log.Contains("KST-MGZ - STOP"); i++) { Thread.Sleep(1000); }
+            Koniec(p);
+
+            Assert.Contains("KST-MGZ - STOP", s.Log);
+            Assert.Equal(1L, s.Lokalnie("WIN_SPS/SPS.DBC", "SELECT COUNT(*) FROM dok_cent WHERE transakcja='S00000000000100' AND oddzial=2"));
+            Assert.Equal(0L, s.Lokalnie("WIN_SPS/SPS.DBC", "SELECT COUNT(*) FROM rej_kost"));
+        }
+
+        [Fact]
+        public void KST_bez_folderow_WIN_SPS_i_WIN_MGZ_w_przebiegu_timera()
+        {
+            foreach (string k in new[] { "MGZ", "SPS" }) { s.ustawienia["Path" + k] = System.IO.Path.Combine(s.folder, "brak"); }
+            s.ustawienia["RepTimeKST"] = "1";
+            Process p = s.Start();
+            for (int i = 0; i < 150 && !s.Log.Contains("KST-MGZ - START"); i++) { Thread.Sleep(1000); }
+            Thread.Sleep(3000);
+            Koniec(p);
+
+            Assert.Equal(0, s.Ile("SELECT COUNT(*) FROM SSZ_KOSZT"));
         }
 
         [Fact]
@@ -136,6 +190,10 @@ namespace CV_MONITOR.Tests
                 "+ (SELECT COUNT(*) FROM SSZ_HSTZ) + (SELECT COUNT(*) FROM SSZ_DOKS)"));
             Assert.Contains("nie znaleziono systemu WIN_MGZ", s.Log);
             Assert.Contains("STOP  -(CONFIG)", s.Log);
+
+            foreach (string k in new[] { "MGZ", "SRV" }) { s.ustawienia["Path" + k] = System.IO.Path.Combine(s.folder, "brak"); }
+            s.Uruchom();
+            Assert.Equal(2, s.Log.Split(new[] { "nie znaleziono systemu WIN_SRV" }, StringSplitOptions.None).Length - 1);
         }
 
         [Fact]

@@ -39,6 +39,12 @@ namespace CV_MONITOR
                     return;
                 }
             }
+            else
+            {
+                p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SRV...";
+                if (log) { Moje_funkcje.zap_linia(log_pth, log_plk, "nie znaleziono systemu WIN_SRV", 0); }
+                return;
+            }
 
 
             DataTable t = new DataTable();
@@ -147,14 +153,14 @@ namespace CV_MONITOR
 
 
 
-                    if (msa != "TAK" && nr_oh > 0)
+                    if (msa != "TAK" && nr_hz > 0)
                     {
                         sql = "SELECT MAX(zlecenie) FROM SSZ_HSTZ WHERE oddzial=@odz";
                         cmd_ms = new MySqlCommand(sql, cn_ms);
                         cmd_ms.Parameters.AddWithValue("@odz", odz);
                         try
                         {
-                            nr_hz = Convert.ToInt32(cmd_ms.ExecuteScalar());
+                            nr_oh = Convert.ToInt32(cmd_ms.ExecuteScalar());
                         }
                         catch
                         {
@@ -185,7 +191,14 @@ namespace CV_MONITOR
                         uwagi = r["uwagi"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
                         usterki = r["uste"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
                         wpr_typ = r["typ_zlec"].ToString();
-                        licznik = Convert.ToInt32(r["licznik"].ToString());
+                        try
+                        {
+                            licznik = Convert.ToInt32(r["licznik"].ToString());
+                        }
+                        catch
+                        {
+                            licznik = 0;
+                        }
                         try
                         {
                             time_rej = Convert.ToDateTime(r["data"]);
@@ -246,6 +259,7 @@ namespace CV_MONITOR
                             catch
                             {
                                 ile_bl++;
+                                continue;
                             }
                             ile_zap++;
 
@@ -394,7 +408,7 @@ namespace CV_MONITOR
                         cmd_ms.Parameters.AddWithValue("@odz", odz);
                         try
                         {
-                            nr_hz = Convert.ToInt32(cmd_ms.ExecuteScalar());
+                            nr_oh = Convert.ToInt32(cmd_ms.ExecuteScalar());
                         }
                         catch
                         {
@@ -494,6 +508,7 @@ namespace CV_MONITOR
                             catch
                             {
                                 ile_bl++;
+                                continue;
                             }
                             ile_zap++;
 
@@ -571,7 +586,14 @@ namespace CV_MONITOR
                             {
                                 kod = t3.Rows[j]["kod_prod"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
                                 nazwa = t3.Rows[j]["nazwa"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
-                                ilosc = Convert.ToDecimal(t3.Rows[j]["ilosc"]);
+                                try
+                                {
+                                    ilosc = Convert.ToDecimal(t3.Rows[j]["ilosc"]);
+                                }
+                                catch
+                                {
+                                    ilosc = 0;
+                                }
                                 r5 = t5.NewRow();
                                 r5["opis"] = (kod.Trim() + "; " + nazwa.Trim() + " = " + ilosc.ToString());
                                 t5.Rows.Add(r5);

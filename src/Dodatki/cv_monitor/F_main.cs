@@ -113,7 +113,8 @@ namespace CV_MONITOR
                 try { data = Convert.ToDateTime(drow["z_dnia"]); } catch { data = DateTime.MinValue; }
                 rodzaj = drow["rodzaj"].ToString();
                 dokument = drow["dokument_k"].ToString();
-                nr_komis = Convert.ToInt64(drow["nr_komis"]);
+                try { nr_komis = Convert.ToInt64(drow["nr_komis"]); }
+                catch { nr_komis = 0; }
                 wart = Convert.ToDecimal(drow["wart_r"]);
                 trans = drow["transakcja"].ToString();
                 typ_zak = drow["typ_zak"].ToString();
@@ -258,7 +259,7 @@ namespace CV_MONITOR
             {
                 sql = "SELECT MAX(data) FROM dok_cent";
                 OleDbCommand sc2 = new OleDbCommand(sql, sc1);
-                dt = Convert.ToDateTime(sc2.ExecuteScalar());
+                try { dt = Convert.ToDateTime(sc2.ExecuteScalar()); } catch { dt = DateTime.Now; }
                 ssps_o = dt.AddMonths(-Convert.ToInt16(msc)).ToShortDateString();
 
                 //pobranie dok z serwera wstawionych w danym miesiącu
