@@ -17,10 +17,7 @@ namespace CV_MONITOR
         public static void zap_linia(string pth, string plt, string tx, int tp_open = 0)
         {
             string nm_tx = "", in_tx = "";
-            char yn = Convert.ToChar(13);
-            char n1 = Convert.ToChar(10);
-
-            string r_tx = yn.ToString() + n1.ToString();
+            string r_tx = "\r\n";
             tx = tx.Replace("{", "<").Replace("}", ">");
             nm_tx = pth + "\\" + plt;
 
@@ -31,10 +28,7 @@ namespace CV_MONITOR
                 // plig nie istnieje - tworzymy go i piszemy pierwszą linię
                 using (FileStream fs4 = File.Create(nm_tx))
                 {
-                    DateTime czs;
-                    czs = DateTime.Now;
-
-                    tx = czs.ToString() + " - " + tx + r_tx;
+                    tx = DateTime.Now.ToString() + " - " + tx + r_tx;
                     bfb = new UTF8Encoding(true).GetBytes(tx);
                     fs4.Write(bfb, 0, bfb.Length);
                     fs4.Close();
