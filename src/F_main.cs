@@ -193,11 +193,11 @@ namespace CV_MONITOR
                 ArrayList l_tab = tb_baz(cs, serv_rodz);
 
                 //przegląd tab
-                string[] tabices = test_bazy.tablice();
+                string[] tablice = test_bazy.tablice();
                 string test = "";
-                for (int i = 0; i < tabices.Length; i++)
+                for (int i = 0; i < tablice.Length; i++)
                 {
-                    test = tabices[i];
+                    test = tablice[i];
                     p_ao.Text = "Weryfikacja tabeli: '" + test + "'...";
                     //--->
                     bool jest = false;
@@ -251,62 +251,62 @@ namespace CV_MONITOR
 
             //-------
             DateTime tt;
-            Double re1 = Convert.ToInt16(rto);
-            if (re1 > 0)
+            Double reo = Convert.ToInt16(rto);
+            if (reo > 0)
             {
-                tt = tcz.AddMinutes(Math.Max(0, re1));
+                tt = tcz.AddMinutes(Math.Max(0, reo));
                 p_to2.Text = tt.ToString();
                 ch_ODB.Checked = true;
             }
-            else if (re1 < 0)
+            else if (reo < 0)
             {
                 p_to2.Text = "nigdy nie wykonuj";
             }
             //-
-            Double re2 = Convert.ToInt16(rta);
-            if (re2 > 0)
+            Double rea = Convert.ToInt16(rta);
+            if (rea > 0)
             {
-                tt = tcz.AddMinutes(Math.Max(0, re2));
+                tt = tcz.AddMinutes(Math.Max(0, rea));
                 p_ta2.Text = tt.ToString();
                 ch_SPS.Checked = true;
             }
-            else if (re2 < 0)
+            else if (rea < 0)
             {
                 p_ta2.Text = "nigdy nie wykonuj";
             }
             //-
-            Double re3 = Convert.ToInt16(rtm);
-            if (re3 > 0)
+            Double rem = Convert.ToInt16(rtm);
+            if (rem > 0)
             {
-                tt = tcz.AddMinutes(Math.Max(0, re3));
+                tt = tcz.AddMinutes(Math.Max(0, rem));
                 p_tm2.Text = tt.ToString();
                 ch_MGZ.Checked = true;
             }
-            else if (re3 < 0)
+            else if (rem < 0)
             {
                 p_tm2.Text = "nigdy nie wykonuj";
             }
             //-
-            Double re4 = Convert.ToInt16(rts);
-            if (re4 > 0)
+            Double res = Convert.ToInt16(rts);
+            if (res > 0)
             {
-                tt = tcz.AddMinutes(Math.Max(0, re4));
+                tt = tcz.AddMinutes(Math.Max(0, res));
                 p_ts2.Text = tt.ToString();
                 ch_SRV.Checked = true;
             }
-            else if (re4 < 0)
+            else if (res < 0)
             {
                 p_ts2.Text = "nigdy nie wykonuj";
             }
             //-
-            Double re5 = Convert.ToInt16(rtk);
-            if (re5 > 0)
+            Double rek = Convert.ToInt16(rtk);
+            if (rek > 0)
             {
-                tt = tcz.AddMinutes(Math.Max(0, re5));
+                tt = tcz.AddMinutes(Math.Max(0, rek));
                 p_tk2.Text = tt.ToString();
                 ch_KST.Checked = true;
             }
-            else if (re5 < 0)
+            else if (rek < 0)
             {
                 p_tk2.Text = "nigdy nie wykonuj";
             }
@@ -315,14 +315,14 @@ namespace CV_MONITOR
             //-----------
             if(is_ok == "TAK")
             {
-                if(re1 >= 0) { transfer_ODB(); } 
-                if(re2 >= 0) { transfer_SPS(); }
-                if(re3 >= 0) { transfer_MGZ(); }
-                if(re4 >= 0) { transfer_SRV(); }
-                if (re5 >= 0) { transfer_KST_ZS(); }
+                if(reo >= 0) { transfer_ODB(); } 
+                if(rea >= 0) { transfer_SPS(); }
+                if(rem >= 0) { transfer_MGZ(); }
+                if(res >= 0) { transfer_SRV(); }
+                if (rek >= 0) { transfer_KST_ZS(); }
             }
 
-            if (re1 <= 0 && re2 <= 0 && re3 <= 0 && re4 <= 0 && re5 <= 0)
+            if (reo <= 0 && rea <= 0 && rem <= 0 && res <= 0 && rek <= 0)
             {
                 if (log) { Moje_funkcje.zap_linia(log_pth, log_plk, "STOP  -(CONFIG)-----------", 0); }
                 this.Close();
@@ -370,9 +370,8 @@ namespace CV_MONITOR
             //----------------
             
                 //------------------
-                long cnv = DateTime.Now.Ticks;
                 long ck1 = 0;
-                long ck2 = cnv;
+                long ck2 = DateTime.Now.Ticks;
 
                 Double reo = Convert.ToInt16(rto);
                 Double rem = Convert.ToInt16(rtm);
