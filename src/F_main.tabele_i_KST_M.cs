@@ -231,12 +231,10 @@ namespace CV_MONITOR
 				Moje_funkcje.zap_linia(log_pth, log_plk, "KST-MGZ - START",0);
 			pg0.Visible = false;
 			// definicja plików mdb...
-			string pth=pth_mgz;
-			string pthx=pth_mgz;	
 			string mdb = "";
-			if (System.IO.Directory.Exists(pthx))
+			if (System.IO.Directory.Exists(pth_mgz))
 			{			
-				mdb = pth+"\\MGZ.DBC";
+				mdb = pth_mgz+"\\MGZ.DBC";
 				if (!System.IO.File.Exists(mdb))
 				{
 					p_ak.Text = "w podanej lokalizacji nie znaleziono systemu WIN_MGZ...";
@@ -261,20 +259,18 @@ namespace CV_MONITOR
 			System.Data.OleDb.OleDbCommand comm;
 
 			int ii = 0;
-			string sql = "";
 			int ds;
 			int ps=0;
 			int nr=0;
 			decimal wsrd;	// Kwota z dokumentu
 			string sdat="";
-			string ssdat="";
+			string kod_kontr="";
 			decimal wart=0;
 			long nrk=0;
 			string sr2 = "";
 			string sr3 = "";
 			string sr4 = "";
 			int inb=0;
-			string odzt = "";
 			string ji = "";
 			int inb_d=0;
 			DataRow ri;
@@ -294,8 +290,7 @@ namespace CV_MONITOR
 			for (int i=1;i<=99;i++)
 			{
 				s2 = string.Format("{0:00}", i); 
-				pth=pth_mgz;
-				mdb = pth+"\\MAG_"+s2+"\\MGZ_"+s2+".DBC";
+				mdb = pth_mgz+"\\MAG_"+s2+"\\MGZ_"+s2+".DBC";
 				if(System.IO.File.Exists(mdb))
 				{
 					if (lsmk.Contains(s2))
@@ -327,12 +322,10 @@ namespace CV_MONITOR
 								pbk.Minimum = 0;
 								pbk.Maximum = ts.Rows.Count;
 								// otwieram bazę punktu sprzedaży aby pobrać koszty
-								pth = pth_sps;
-								pthx = pth_sps;	
 								mdb = "";
-								if (System.IO.Directory.Exists(pthx))
+								if (System.IO.Directory.Exists(pth_sps))
 								{			
-									mdb = pth+"\\SPS.DBC";
+									mdb = pth_sps+"\\SPS.DBC";
 									if (!System.IO.File.Exists(mdb))
 									{
 										p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
@@ -366,10 +359,10 @@ namespace CV_MONITOR
 
 
 									wart = wsrd;
-									ssdat = string.Format("{0:0000}", ds);
+									kod_kontr = string.Format("{0:0000}", ds);
 									sr5 =
 										"Wydanie RW ("+s2+")(" +	// mgz, nr mag.
-										ssdat+") "+					// kod kontrah
+										kod_kontr+") "+					// kod kontrah
 										"Materiały: "+
 										wart.ToString();	// wartość
 									sr3 = "";
@@ -377,7 +370,7 @@ namespace CV_MONITOR
 									inb_d=0;
 									err_ile=0;
 									err_info = "insert ssz_koszt/rej_koszt";
-									if (ltmk.Contains(ssdat)==true && sr4.Trim().Length==17)
+									if (ltmk.Contains(kod_kontr)==true && sr4.Trim().Length==17)
 									{
 										if (serv_rodz=="MYSQL")
 										{
@@ -508,9 +501,7 @@ namespace CV_MONITOR
 			// pobieram koszty do bazy SPS
 			//--------------------------------------------------
 			System.Data.DataTable tc = new System.Data.DataTable();
-			pth = pth_sps;
-			pthx = pth_sps;	
-			mdb = pth+"\\SPS.DBC";
+			mdb = pth_sps+"\\SPS.DBC";
 			if (!System.IO.File.Exists(mdb))
 			{
 				p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
@@ -565,7 +556,6 @@ namespace CV_MONITOR
 				ii = System.Convert.ToInt32(ri["id"]);
 				sdat = System.Convert.ToDateTime(ri["data"]).ToShortDateString();
 				sr2 = ri["dokument"].ToString();	// nr dok
-				sr5 = ri["opis_1"].ToString();
 				sr5 = ri["opis_1"].ToString();
 				sr3 = ri["transakcja"].ToString();
 				decimal kw = System.Convert.ToDecimal(ri["kwota"]);
@@ -637,12 +627,10 @@ namespace CV_MONITOR
 				Moje_funkcje.zap_linia(log_pth, log_plk, "KST-FTR - START",0);
 			pg0.Visible = false;
 			// definicja plików mdb...
-			string pth=pth_ftr;
-			string pthx=pth_ftr;	
 			string mdb = "";
-			if (System.IO.Directory.Exists(pthx))
+			if (System.IO.Directory.Exists(pth_ftr))
 			{			
-				mdb = pth+"\\FTR.DBC";
+				mdb = pth_ftr+"\\FTR.DBC";
 				if (!System.IO.File.Exists(mdb))
 				{
 					p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_FTR...";
