@@ -25,12 +25,10 @@ namespace CV_MONITOR
             lab_fun.Text = "Historia serwisowa";
             lab_fun.Visible = true;
 
-            string pth00 = pth_srv;
-            string pth0 = pth_srv;
             string pth = "";
-            if (Directory.Exists(pth0))
+            if (Directory.Exists(pth_srv))
             {
-                pth = pth00 + "\\SRV.DBC";
+                pth = pth_srv + "\\SRV.DBC";
 
                 if (!System.IO.File.Exists(pth))
                 {
@@ -53,11 +51,7 @@ namespace CV_MONITOR
             DataTable t3 = new DataTable();
             DataTable t5 = new DataTable();
 
-            string m1;
-
-            DateTime d01 = DateTime.Now;
-            d01 = d01.AddMonths(-Convert.ToInt16(msc));
-            m1 = d01.ToShortDateString();
+            string m1 = DateTime.Now.AddMonths(-Convert.ToInt16(msc)).ToShortDateString();
 
 
 
@@ -215,7 +209,7 @@ namespace CV_MONITOR
 
 
                         p_as.Text = "Aktualizacja bazy zdalnej - zlecenie: " + nr_oh.ToString() + "  (" + (al_max - i).ToString() + ")";
-                        p_as.Refresh(); p_as.Refresh();
+                        p_as.Refresh();
                         this.Select();
 
                         updt = true;
@@ -312,7 +306,6 @@ namespace CV_MONITOR
 
                             //wpisy SSZ_HSTP
                             t5.Clear();
-                            int wp = 0;
                             for (int j = 0; j < t1.Rows.Count; j++)
                             {
                                 kod = t1.Rows[j]["kod"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
@@ -321,7 +314,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (kod.Trim() + "; " + opis.Trim() + " " + ident_sw.Trim());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             for (int j = 0; j < t2.Rows.Count; j++)
@@ -331,7 +323,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (opis.Trim() + " " + ident_sw.Trim());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             for (int j = 0; j < t3.Rows.Count; j++)
@@ -349,7 +340,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (kod.Trim() + "; " + nazwa.Trim() + " = " + ilosc.ToString());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             //listing wpisów
@@ -560,7 +550,6 @@ namespace CV_MONITOR
 
                             //wpisy SSZ_HSTP
                             t5.Clear();
-                            int wp = 0;
                             for (int j = 0; j < t1.Rows.Count; j++)
                             {
                                 kod = t1.Rows[j]["kod"].ToString().Replace("'", "`").Replace(@"\", "/").Trim();
@@ -569,7 +558,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (kod.Trim() + "; " + opis.Trim() + " " + ident_sw.Trim());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             for (int j = 0; j < t2.Rows.Count; j++)
@@ -579,7 +567,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (opis.Trim() + " " + ident_sw.Trim());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             for (int j = 0; j < t3.Rows.Count; j++)
@@ -597,7 +584,6 @@ namespace CV_MONITOR
                                 r5 = t5.NewRow();
                                 r5["opis"] = (kod.Trim() + "; " + nazwa.Trim() + " = " + ilosc.ToString());
                                 t5.Rows.Add(r5);
-                                wp++;
                             }
 
                             //listing wpisów
@@ -672,7 +658,6 @@ namespace CV_MONITOR
 
             }
 
-            DataTable t4_2 = new DataTable();
             sql = "SELECT * FROM SSZ_HSTZ WHERE hstz_id>" + nr_hz.ToString() + " AND oddzial<>@odz";
             //RODZAJ SERWERA: MYSQL
             if (serv_rodz == "MYSQL")
@@ -686,7 +671,7 @@ namespace CV_MONITOR
                     da_ms.SelectCommand = cmd_ms;
                     try
                     {
-                        da_ms.Fill(t4_2);
+                        da_ms.Fill(t4);
                     }
                     catch
                     {
@@ -705,7 +690,7 @@ namespace CV_MONITOR
                     da_sql.SelectCommand = cmd_ms;
                     try
                     {
-                        da_sql.Fill(t4_2);
+                        da_sql.Fill(t4);
                     }
                     catch
                     {
@@ -713,7 +698,6 @@ namespace CV_MONITOR
                 }
                 cn_ms.Close();
             }
-            t4 = t4_2;
 
 
             grid_k.DataSource = t4;
@@ -861,9 +845,7 @@ namespace CV_MONITOR
 
             if (Convert.ToInt32(rts) > 0)
             {
-                DateTime da02 = DateTime.Now;
-                da02 = da02.AddMinutes(Convert.ToInt32(rts));
-                p_ts2.Text = da02.ToString();
+                p_ts2.Text = DateTime.Now.AddMinutes(Convert.ToInt32(rts)).ToString();
             }
 
             if (log) { Moje_funkcje.zap_linia(log_pth, log_plk, "SRV - STOP", 0); }
