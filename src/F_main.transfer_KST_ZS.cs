@@ -16,16 +16,14 @@ namespace CV_MONITOR
         {
             if (log) Moje_funkcje.zap_linia(log_pth, log_plk, "KST-faktury - START", 0);
             pg0.Visible = false;
-            string pth_sps = this.pth_sps;
-            string lok = this.pth_sps;
             string sc = "";
-            if (Directory.Exists(lok))
+            if (Directory.Exists(pth_sps))
             {
                 sc = pth_sps + @"\SPS.DBC";
                 if (!File.Exists(sc))
                 {
                     p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
-                    if (log) Moje_funkcje.zap_linia(log_pth, log_plk, "nie znaleziono systemu WIN_SPS w: " + lok.ToString(), 0);
+                    if (log) Moje_funkcje.zap_linia(log_pth, log_plk, "nie znaleziono systemu WIN_SPS w: " + pth_sps, 0);
                     return;
                 }
             }
@@ -50,7 +48,7 @@ namespace CV_MONITOR
 
             string sql = "SELECT rejestr.rodzaj, rejestr.data, rejestr.dokument_k, rejestr.z_dnia, rejestr.wart_r, rejestr.time_rej, rejestr.transakcja, rejestr.typ_zak, rejestr.typ_spr, ";
             sql += "rejestr.pozycja, pojazdy.nr_podw, pojazdy.nr_komis FROM rejestr LEFT JOIN pojazdy ON pojazdy.pozycja=rejestr.pozycja ";
-            sql += "WHERE (rejestr.rodzaj='PZ' OR rejestr.rodzaj='ZC' OR rejestr.rodzaj='FV' OR rejestr.rodzaj='FR') AND rejestr.data>{^" + ssps_o.ToString() + "} ORDER BY data";
+            sql += "WHERE (rejestr.rodzaj='PZ' OR rejestr.rodzaj='ZC' OR rejestr.rodzaj='FV' OR rejestr.rodzaj='FR') AND rejestr.data>{^" + ssps_o + "} ORDER BY data";
             OleDbCommand sCommand = new OleDbCommand(sql, sc1);
 
             sda.SelectCommand = sCommand;
@@ -80,15 +78,13 @@ namespace CV_MONITOR
             DataRow drow = null;
 
             MySqlDataAdapter myda = new MySqlDataAdapter();
-            SqlDataAdapter da = new SqlDataAdapter(); ;
+            SqlDataAdapter da = new SqlDataAdapter();
 
             #region transfer danych z SPS do bazy salonu i CV
 
             //przeniesienie danych do bazy, dodanie nowych
-            lok = this.pth_sps;
-            pth_sps = this.pth_sps;
             sc = "";
-            if (Directory.Exists(lok))
+            if (Directory.Exists(pth_sps))
             {
                 sc = pth_sps + @"\SPS.DBC";
                 if (!File.Exists(sc))
@@ -250,8 +246,6 @@ namespace CV_MONITOR
             DataTable dt2 = new DataTable();
             DateTime dt;
             //pobranie danych z serwera
-            lok = this.pth_sps;
-            pth_sps = this.pth_sps;
             sc = pth_sps + @"\SPS.DBC";
             sc1 = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + sc);
             sc1.Open();
@@ -263,7 +257,7 @@ namespace CV_MONITOR
                 ssps_o = dt.AddMonths(-Convert.ToInt16(msc)).ToShortDateString();
 
                 //pobranie dok z serwera wstawionych w danym miesiącu
-                sql = "SELECT * FROM SSZ_DOKS WHERE data>'" + ssps_o.ToString() + "'";
+                sql = "SELECT * FROM SSZ_DOKS WHERE data>'" + ssps_o + "'";
                 if (serv_rodz == "MYSQL")
                 {
                     MySqlConnection conn = new MySqlConnection(cs);
