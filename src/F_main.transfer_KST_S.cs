@@ -31,15 +31,13 @@ namespace CV_MONITOR
       //.........................................................................
       // baza centralna WIN_SRV
       //.........................................................................
-         string f, s;
-         f = pth_srv;
-         s = pth_srv;
-         string win_srv = "";
+         string oddzial;
+         string plik_dbc = "";
 
-         if (System.IO.Directory.Exists(s))
+         if (System.IO.Directory.Exists(pth_srv))
          {
-            win_srv = f + "\\" + "SRV.DBC";
-            if (!System.IO.File.Exists(win_srv))   // sprawdź czy istnieje baza SRV.DBC
+            plik_dbc = pth_srv + "\\SRV.DBC";
+            if (!System.IO.File.Exists(plik_dbc))   // sprawdź czy istnieje baza SRV.DBC
             {
                p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SRV...";
                if (log)
@@ -79,13 +77,13 @@ namespace CV_MONITOR
          OleDbCommand cmd;
          int cnt;
          string nr_n, tk_w;
-         int n;
-         int kto;
+         int faktura;
+         int rok;
          DateTime v_dat;
-         int num_e, kod_sp;
-         int wez;
+         int pozycja, kod_sp;
+         int num_ewid;
          int r_zl;
-         string w;
+         string typ_zlec;
          decimal wr_r_24, wr_r_23, wr_r_22, wr_r_9, wr_r_8, wr_r_7, wr_r_0, wr_r_zw, wr_r_np, wr_r_ub;
          decimal wr_m_24, wr_m_23, wr_m_22, wr_m_9, wr_m_8, wr_m_7, wr_m_0, wr_m_zw, wr_m_np;
          string tk;
@@ -93,7 +91,7 @@ namespace CV_MONITOR
          decimal us, mt, ub, th;
          long nr_komis;
          string op2, ko2;
-         int n_kost, orgn;
+         int n_kost, id;
          DataRow rk, rw;
       //***************************
          MySqlConnection mys_cnn;
@@ -110,7 +108,7 @@ namespace CV_MONITOR
          data = data_gr.ToShortDateString();
 
          // otwórz bazę centralną WIN_SRV
-         cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + win_srv);
+         cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + plik_dbc);
          adapter = new OleDbDataAdapter();
          cnn.Open();
 
@@ -150,9 +148,9 @@ namespace CV_MONITOR
          //.....................................  
          cnt = 0;
          nr_n = "";
-         n = 0; kto = 0; num_e = 0;
-         op1 = ""; w = "";
-         kod_sp = 0; wez = 0;
+         faktura = 0; rok = 0; pozycja = 0;
+         op1 = ""; typ_zlec = "";
+         kod_sp = 0; num_ewid = 0;
          tk = ""; tk_w = "";
          nr_komis = 0;
          op2 = ""; ko2 = "";
@@ -163,13 +161,11 @@ namespace CV_MONITOR
          //===========================================
          // 1. KOSZTY
 
-         f = pth_sps;
-         s = pth_sps;
-         win_srv = "";
-         if (System.IO.Directory.Exists(s))
+         plik_dbc = "";
+         if (System.IO.Directory.Exists(pth_sps))
          {
-            win_srv = f + "\\" + "SPS.DBC";
-            if (!System.IO.File.Exists(win_srv))   // sprawdź czy istnieje baza SPS.DBC
+            plik_dbc = pth_sps + "\\SPS.DBC";
+            if (!System.IO.File.Exists(plik_dbc))   // sprawdź czy istnieje baza SPS.DBC
             {
                p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
                return;
@@ -180,24 +176,23 @@ namespace CV_MONITOR
             p_as.Text = "w podanej lokalizacji nie znaleziono systemu WIN_SPS...";
             return;
          }
-         cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + win_srv);
+         cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + plik_dbc);
          adapter = new OleDbDataAdapter();
          //.........................................................................
-         int bs = dtb_k.Rows.Count;
-         for (int r = 0; r < bs; r++)
+         for (int r = 0; r < dtb_k.Rows.Count; r++)
          {
             pbk.Value = r;
             rk = dtb_k.Rows[r];
             r_zl = Convert.ToInt32(rk["zlecenie"]);
-            num_e = Convert.ToInt32(rk["pozycja"]);
+            pozycja = Convert.ToInt32(rk["pozycja"]);
             nr_n = rk["nr_nadwoz"].ToString();
-            n = Convert.ToInt32(rk["faktura"]);
-            kto = Convert.ToInt32(rk["rok"]);
+            faktura = Convert.ToInt32(rk["faktura"]);
+            rok = Convert.ToInt32(rk["rok"]);
             op1 = rk["opis"].ToString();
             kod_sp = Convert.ToInt32(rk["kod_sp"]);
             v_dat = Convert.ToDateTime(rk["data"]);
-            wez = Convert.ToInt32(rk["num_ewid"]);
-            w = rk["typ_zlec"].ToString();
+            num_ewid = Convert.ToInt32(rk["num_ewid"]);
+            typ_zlec = rk["typ_zlec"].ToString();
             nr_komis = Convert.ToInt64(rk["nr_komis"]);
 
             wr_r_24 = Convert.ToDecimal(rk["wart_r_24"]);
@@ -221,9 +216,9 @@ namespace CV_MONITOR
             wr_m_zw = Convert.ToDecimal(rk["wart_m_zw"]);
             wr_m_np = Convert.ToDecimal(rk["wart_m_np"]);
 
-            tk = "200" + string.Format("{0:000000}", wez) + string.Format("{0:yyMMdd}", v_dat);
+            tk = "200" + string.Format("{0:000000}", num_ewid) + string.Format("{0:yyMMdd}", v_dat);
 
-            tk_w = n.ToString() + "/" + string.Format("{0:00}", kto) + "/" + op1;
+            tk_w = faktura.ToString() + "/" + string.Format("{0:00}", rok) + "/" + op1;
 
             us = wr_r_24 + wr_r_23 + wr_r_22 + wr_r_9 + wr_r_8 + wr_r_7 + wr_r_0 + wr_r_zw + wr_r_np - wr_r_ub;   // usługi własne + transport
             ub = wr_r_ub;                                           // usługi obce
@@ -232,7 +227,7 @@ namespace CV_MONITOR
             th = us + mt + ub;                                       // usługi + materiały + ub.obce
 
             string k_k = string.Format("{0:0000}", kod_sp);
-            op2 = "Zlecenie: (" + w + " - " + string.Format("{0:000000}", r_zl) + ") Kod zlec.(" + k_k + ")";
+            op2 = "Zlecenie: (" + typ_zlec + " - " + string.Format("{0:000000}", r_zl) + ") Kod zlec.(" + k_k + ")";
             ko2 = "Usługi: " + us.ToString()
                + " Materiały: " + mt.ToString()
                + (ub != 0 ? " Usł.obce: " + ub.ToString() : "")
@@ -417,12 +412,12 @@ namespace CV_MONITOR
                      cmd.Parameters.AddWithValue("?", nr_n);
                      adapter.SelectCommand = cmd;
                      adapter.Fill(dtb_w);
-                     num_e = 0;
+                     pozycja = 0;
                      if (dtb_w.Rows.Count > 0)
                      {
                         rw = dtb_w.Rows[0];
-                        num_e = Convert.ToInt32(rw["pozycja"]);
-                        if (num_e != 0)
+                        pozycja = Convert.ToInt32(rw["pozycja"]);
+                        if (pozycja != 0)
                         {
                            cmd_str = "INSERT INTO REJ_KOST (";
                            cmd_str += "pozycja, ";
@@ -457,7 +452,7 @@ namespace CV_MONITOR
                            cmd_str += ")";
 
                            cmd = new OleDbCommand(cmd_str, cnn);
-                           cmd.Parameters.AddWithValue("?", num_e);
+                           cmd.Parameters.AddWithValue("?", pozycja);
                            cmd.Parameters.AddWithValue("?", v_dat.Date);
                            cmd.Parameters.AddWithValue("?", tk_w);
                            cmd.Parameters.AddWithValue("?", op2);
@@ -493,11 +488,9 @@ namespace CV_MONITOR
       DataTable dtb_3 = new DataTable();
 
       // otwórz bazę
-      f = pth_sps;
-      s = pth_sps;
-      win_srv = f + "\\" + "SPS.DBC";
+      plik_dbc = pth_sps + "\\SPS.DBC";
 
-      cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + win_srv);
+      cnn = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + plik_dbc);
       cnn.Open();
       if (cnn.State == ConnectionState.Open)
       {
@@ -570,9 +563,9 @@ namespace CV_MONITOR
          rw = dtb_3.Rows[r];
          try
          {
-            orgn = Convert.ToInt32(rw["id"]);            
+            id = Convert.ToInt32(rw["id"]);            
          }
-         catch { orgn = 0; }
+         catch { id = 0; }
          //....................
          v_dat = Convert.ToDateTime(rw["data"]);
          tk_w = rw["dokument"].ToString();
@@ -580,7 +573,7 @@ namespace CV_MONITOR
          ko2 = rw["opis_2"].ToString();
          tk = rw["transakcja"].ToString();
          th = Convert.ToDecimal(rw["kwota"]);
-         s = rw["oddzial"].ToString();
+         oddzial = rw["oddzial"].ToString();
          try
          {
             kod_sp = Convert.ToInt32(rw["kod_sp"]);
@@ -598,7 +591,7 @@ namespace CV_MONITOR
             cmd_str = "SELECT COUNT(*) FROM rej_kost WHERE transakcja=? AND oddzial=?";
             cmd = new OleDbCommand(cmd_str, cnn);
             cmd.Parameters.AddWithValue("?", tk);
-            cmd.Parameters.AddWithValue("?", Convert.ToInt32(s));
+            cmd.Parameters.AddWithValue("?", Convert.ToInt32(oddzial));
             cnt = Convert.ToInt32(cmd.ExecuteScalar());
 
             if (cnt == 0)  // jeśli nie ma kosztu - wpisz
@@ -611,13 +604,13 @@ namespace CV_MONITOR
                dtb_w.Clear();
                adapter.SelectCommand = cmd;
                adapter.Fill(dtb_w);
-               num_e = 0;
+               pozycja = 0;
                
                if (dtb_w.Rows.Count > 0)
                {
                   rw = dtb_w.Rows[0];
-                  num_e = Convert.ToInt32(rw["pozycja"]);
-                  if (num_e != 0)
+                  pozycja = Convert.ToInt32(rw["pozycja"]);
+                  if (pozycja != 0)
                   {
                      cmd_str = "INSERT INTO rej_kost (";
                      cmd_str += "pozycja, ";
@@ -652,15 +645,15 @@ namespace CV_MONITOR
                      cmd_str += ")";
 
                      cmd = new OleDbCommand(cmd_str, cnn);
-                     cmd.Parameters.AddWithValue("?", num_e);
+                     cmd.Parameters.AddWithValue("?", pozycja);
                      cmd.Parameters.AddWithValue("?", v_dat.Date);
                      cmd.Parameters.AddWithValue("?", tk_w);
                      cmd.Parameters.AddWithValue("?", op2);
                      cmd.Parameters.AddWithValue("?", ko2);
                      cmd.Parameters.AddWithValue("?", th);
                      cmd.Parameters.AddWithValue("?", tk);
-                     cmd.Parameters.AddWithValue("?", Convert.ToInt32(s));
-                     cmd.Parameters.AddWithValue("?", orgn);
+                     cmd.Parameters.AddWithValue("?", Convert.ToInt32(oddzial));
+                     cmd.Parameters.AddWithValue("?", id);
                      cmd.ExecuteNonQuery();
                      n_kost++;
                      // to koniec zapisu tej usługi/tej faktury serwisowej
