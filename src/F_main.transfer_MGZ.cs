@@ -18,12 +18,10 @@ namespace CV_MONITOR
             lab_fun.Text = "Stany magazynowe";
             lab_fun.Visible = true;
 
-            string pth_up = pth_mgz;
-            string pth_lk = pth_mgz;
             string pth_dbc = "";
-            if (Directory.Exists(pth_lk))
+            if (Directory.Exists(pth_mgz))
             {
-                pth_dbc = pth_up + "\\MGZ.DBC";
+                pth_dbc = pth_mgz + "\\MGZ.DBC";
                 if (File.Exists(pth_dbc) == false)
                 {
                     p_am.Text = "w podanej lokalizacji nie znaleziono systemu WIN_MGZ...";
@@ -53,8 +51,7 @@ namespace CV_MONITOR
             w_oda.Fill(dt);
             w_odc.Close();
 
-            int ri = dt.Rows.Count;
-            lab_info.Text = (ri.ToString());
+            lab_info.Text = dt.Rows.Count.ToString();
             this.Refresh();
 
             // DODAWANIE KOLUMN
@@ -135,7 +132,7 @@ namespace CV_MONITOR
                     continue;
                 }
 
-                string pth_mag = pth_up + "\\mag_" + i.ToString("00");
+                string pth_mag = pth_mgz + "\\mag_" + i.ToString("00");
                 if (Directory.Exists(pth_mag))
                 {
                     string pth_db = pth_mag + "\\MGZ_" + i.ToString("00") + ".DBC";
@@ -303,7 +300,7 @@ namespace CV_MONITOR
                     cmd.ExecuteNonQuery();
 
                     // tablica INSERT
-                    string sql_mdb = "INSERT INTO SSZ_STANY (kod_prod, nazwa, jedn_miary, vat, stan_0, stan_1, stan_2, stan_3, stan_4, stat_0, stat_1, stat_2, stat_3, stat_4, cena, cena_dew, waluta) VALUES (@kod_prod, @nazwa, @jedn_miary, @vat, 0, 0, 0, 0, 0, '', '', '', '', '', 0, 0, '')";
+                    string sql_ins = "INSERT INTO SSZ_STANY (kod_prod, nazwa, jedn_miary, vat, stan_0, stan_1, stan_2, stan_3, stan_4, stat_0, stat_1, stat_2, stat_3, stat_4, cena, cena_dew, waluta) VALUES (@kod_prod, @nazwa, @jedn_miary, @vat, 0, 0, 0, 0, 0, '', '', '', '', '', 0, 0, '')";
 
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
@@ -330,7 +327,7 @@ namespace CV_MONITOR
                             cnt = Convert.ToInt32(cmd.ExecuteScalar());
                             if (cnt == 0)
                             {
-                                SqlCommand cmd_ins = new SqlCommand(sql_mdb, cn);
+                                SqlCommand cmd_ins = new SqlCommand(sql_ins, cn);
                                 cmd_ins.Parameters.AddWithValue("@kod_prod", kod_prod);
                                 cmd_ins.Parameters.AddWithValue("@nazwa", nm);
                                 cmd_ins.Parameters.AddWithValue("@jedn_miary", jm);
@@ -341,7 +338,7 @@ namespace CV_MONITOR
                                 }
                                 catch
                                 {
-                                    if (log == true) Moje_funkcje.zap_linia(log_pth, log_plk, "3 - error: " + sql_mdb + " [" + kod_prod + "]");
+                                    if (log == true) Moje_funkcje.zap_linia(log_pth, log_plk, "3 - error: " + sql_ins + " [" + kod_prod + "]");
                                 }
                                 l_ins++;
                                 if (l_ins > 990) { break; }
@@ -420,10 +417,10 @@ namespace CV_MONITOR
             grid_k.DataSource = dt_n;
             this.Refresh();
 
-            string pth_oddz = pth_up + "\\ODDZIALY.DBF";
+            string pth_oddz = pth_mgz + "\\ODDZIALY.DBF";
             if (File.Exists(pth_oddz) == true)
             {
-                pth_dbc = pth_up + "\\MGZ.DBC";
+                pth_dbc = pth_mgz + "\\MGZ.DBC";
                 dt = new DataTable();
                 OleDbConnection odc = new OleDbConnection("Provider=VFPOLEDB.1;Data Source=" + pth_dbc);
                 OleDbCommand odq;
