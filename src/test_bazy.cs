@@ -13,7 +13,7 @@ namespace CV_MONITOR
         }
         static public void test_ind(string cs, string tp_s)
         {
-            string[,] ndex = { { "SSZ_STANY", "SSZ_STANY1", "kod_prod ASC" }, 
+            string[,] indeksy = { { "SSZ_STANY", "SSZ_STANY1", "kod_prod ASC" }, 
                 { "SSZ_HSTZ", "SSZ_HSTZ1", "vin ASC, time_rej ASC" },
                 {"SSZ_HSTP", "SSZ_HSTP1", "hstz_id ASC"},
                 {"SSZ_AUTA", "SSZ_AUTA1", "vin ASC"}, 
@@ -29,14 +29,14 @@ namespace CV_MONITOR
             {
                 MySqlConnection cxn = new MySqlConnection(cs);
                 cxn.Open();
-                for (int ui = 0; ui < ndex.Length / 3; ui++)
+                for (int i = 0; i < indeksy.Length / 3; i++)
                 {
-                        zapytanie = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.STATISTICS WHERE index_name='" + ndex[ui, 1] + "'";
+                        zapytanie = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.STATISTICS WHERE index_name='" + indeksy[i, 1] + "'";
                         MySqlCommand cmd = new MySqlCommand(zapytanie, cxn);
                         ret = Convert.ToInt32(cmd.ExecuteScalar());
                         if (ret == 0)
                         {
-                            zapytanie = "CREATE INDEX " + ndex[ui, 1] + " ON " + ndex[ui, 0] + " (" + ndex[ui, 2] + ")";
+                            zapytanie = "CREATE INDEX " + indeksy[i, 1] + " ON " + indeksy[i, 0] + " (" + indeksy[i, 2] + ")";
                             cmd = new MySqlCommand(zapytanie, cxn);
                             ret = cmd.ExecuteNonQuery();
                         }
@@ -48,14 +48,14 @@ namespace CV_MONITOR
             {
                 System.Data.SqlClient.SqlConnection sqlcxn = new System.Data.SqlClient.SqlConnection(cs);
                 sqlcxn.Open();
-                for (int ui = 0; ui < ndex.Length / 3; ui++)
+                for (int i = 0; i < indeksy.Length / 3; i++)
                 {
-                        zapytanie = "SELECT COUNT(*) FROM sys.indexes WHERE name='" + ndex[ui, 1] + "'";
+                        zapytanie = "SELECT COUNT(*) FROM sys.indexes WHERE name='" + indeksy[i, 1] + "'";
                         System.Data.SqlClient.SqlCommand sqlcmd = new System.Data.SqlClient.SqlCommand(zapytanie, sqlcxn);
                         ret = Convert.ToInt32(sqlcmd.ExecuteScalar());
                         if (ret == 0)
                         {
-                            zapytanie = "CREATE INDEX " + ndex[ui, 1] + " ON " + ndex[ui, 0] + " (" + ndex[ui, 2] + ")";
+                            zapytanie = "CREATE INDEX " + indeksy[i, 1] + " ON " + indeksy[i, 0] + " (" + indeksy[i, 2] + ")";
                             sqlcmd = new System.Data.SqlClient.SqlCommand(zapytanie, sqlcxn);
                             ret = sqlcmd.ExecuteNonQuery();
                         }
