@@ -132,21 +132,10 @@ namespace CV_MONITOR
 					read = comm.ExecuteReader();
 				else
 					reap = comp.ExecuteReader();
-				int fieldCount = 0;
-				if (tp_s=="MYSQL") 
-					fieldCount = read.FieldCount;
-				else
-					fieldCount = reap.FieldCount;
-				string ps = "";
 				if (tp_s=="MYSQL") 
 				{
 					while (read.Read())
 					{
-						ps = "";
-						for (int i=0; i<fieldCount; i++)
-						{
-							ps += i+">"+read[i]+"  ";
-						}
 						tp.Add(read[0]);
 					}
 					con.Close();
@@ -155,11 +144,6 @@ namespace CV_MONITOR
 				{
 					while (reap.Read())
 					{
-						ps = "";
-						for (int i=0; i<fieldCount; i++)
-						{
-							ps += i+">"+reap[i]+"  ";
-						}
 						tp.Add(reap[0]);
 					}
 					conn.Close();
