@@ -157,7 +157,7 @@ namespace CV_MONITOR
                     {
                         string err_m = "";
                         if (err.Number == 0) { err_m = "Brak połączenia z serwerem..."; }
-                        if (err.Number == 1045) { err_m = "Błędna nazwa użytkownika lub hasło"; }
+                        if (err.Number == 18456) { err_m = "Błędna nazwa użytkownika lub hasło"; }
 
                         string mess = "Kod błędu: " + err.Number.ToString() + " - " + err_m;
                         MessageBox.Show("Brak możliwości połączenia z bazą danych, sprawdź parametry połączenia...\r" + cs, mess);

@@ -31,6 +31,7 @@ namespace CV_MONITOR
 		void check_tab(string cs, string naz, string tp_s)
 		{
 			ArrayList ts = tb_fields(cs, naz, tp_s);
+			if (ts.Count==0) return;	// nie odczytano kolumn
 			string[,] po = test_bazy.pola_of(naz,tp_s);
 			p_ao.Text += "\rSprawdzam: '"+naz+"'\r";
 			for(int i=0; i<po.Length/3; i++)
@@ -148,9 +149,13 @@ namespace CV_MONITOR
 					}
 					conn.Close();
 				}
-            }catch(System.Data.SqlClient.SqlException exc) {
+            }catch(Exception exc) {
                 p_am.Text = con_s+"\r"+"SQL exception occurred: "+exc.Message;
             }
+			if (tp_s=="MYSQL") 
+				con.Close();
+			else
+				conn.Close();
 			return tp;
 		} // tb_fields
 
@@ -202,6 +207,10 @@ namespace CV_MONITOR
 			{
 				Console.Write(exc.Message);
 			}
+			if (tp_s=="MYSQL")
+				con.Close();
+			else
+				conn.Close();
 			return tb;
 		} // tb_baz
 
@@ -239,7 +248,7 @@ namespace CV_MONITOR
 			sr5 = dk5.ToShortDateString();
 
 			System.Data.OleDb.OleDbConnection conn;
-			System.Data.OleDb.OleDbDataAdapter dbps = null;
+			System.Data.OleDb.OleDbDataAdapter dbps = new System.Data.OleDb.OleDbDataAdapter();
 			System.Data.OleDb.OleDbCommand comm;
 
 			int ii = 0;
@@ -297,6 +306,7 @@ namespace CV_MONITOR
 								comm = new System.Data.OleDb.OleDbCommand(s1,conn);
 								dbps.SelectCommand = comm;
 								dbps.Fill(ts);
+								conn.Close();
 								grid_k.DataSource = ts;
 								lab_info.Text = ts.Rows.Count.ToString();
 								this.Refresh();
@@ -370,7 +380,7 @@ namespace CV_MONITOR
 												if(ii==0) 
 												{
 													s1= "INSERT INTO SSZ_KOSZT (oddzial, data, transakcja, dokument, opis_1, opis_2, nr_nadwoz, nr_komis, kod_sp, kwota) VALUES (";
-													s1=s1+"@odz, '"+System.Convert.ToDateTime(ri["data"]).ToShortDateString()+"', @tp, ";
+													s1=s1+"@odz, @data, @tp, ";
 													s1=s1+"@dok, ";
 													s1=s1+"@op1, @op2, ";
 													s1=s1+"@nadw, "+nrk.ToString()+", "+ds.ToString()+", ";
@@ -378,6 +388,7 @@ namespace CV_MONITOR
 													cm = new MySql.Data.MySqlClient.MySqlCommand(s1,cn);
 													cm.Parameters.AddWithValue("@odz", odz);
 													cm.Parameters.AddWithValue("@tp", tp);
+													cm.Parameters.AddWithValue("@data", System.Convert.ToDateTime(ri["data"]).Date);
 													cm.Parameters.AddWithValue("@dok", sr2);
 													cm.Parameters.AddWithValue("@op1", sr5);
 													cm.Parameters.AddWithValue("@op2", sr3);
@@ -405,7 +416,7 @@ namespace CV_MONITOR
 												if(ii==0) 
 												{
 													s1= "INSERT INTO SSZ_KOSZT (oddzial, data, transakcja, dokument, opis_1, opis_2, nr_nadwoz, nr_komis, kod_sp, kwota) VALUES (";
-													s1=s1+"@odz, '"+System.Convert.ToDateTime(ri["data"]).ToShortDateString()+"', @tp, ";
+													s1=s1+"@odz, @data, @tp, ";
 													s1=s1+"@dok, ";
 													s1=s1+"@op1, @op2, ";
 													s1=s1+"@nadw, "+nrk.ToString()+", "+ds.ToString()+", ";
@@ -413,6 +424,7 @@ namespace CV_MONITOR
 													comq = new System.Data.SqlClient.SqlCommand(s1,csql);
 													comq.Parameters.AddWithValue("@odz", odz);
 													comq.Parameters.AddWithValue("@tp", tp);
+													comq.Parameters.AddWithValue("@data", System.Convert.ToDateTime(ri["data"]).Date);
 													comq.Parameters.AddWithValue("@dok", sr2);
 													comq.Parameters.AddWithValue("@op1", sr5);
 													comq.Parameters.AddWithValue("@op2", sr3);
@@ -508,7 +520,7 @@ namespace CV_MONITOR
 					{
 						cm = new MySql.Data.MySqlClient.MySqlCommand(s1,cn);
 						dp.SelectCommand = cm;
-						try {dp.Fill(tc); } catch {}
+						try {dp.Fill(tc); } catch (Exception err) { if(log==true) Moje_funkcje.zap_linia(log_pth, log_plk, "błąd odczytu SSZ_KOSZT: "+err.Message,0); }
 					}
 					cn.Close();
 				}
@@ -520,7 +532,7 @@ namespace CV_MONITOR
 					{
 						comq = new System.Data.SqlClient.SqlCommand(s1,csql);
 						dps.SelectCommand = comq;
-						try {dps.Fill(tc); } catch {}
+						try {dps.Fill(tc); } catch (Exception err) { if(log==true) Moje_funkcje.zap_linia(log_pth, log_plk, "błąd odczytu SSZ_KOSZT: "+err.Message,0); }
 					}
 					csql.Close();
 				}

@@ -132,6 +132,7 @@ namespace CV_MONITOR
          cmd = new OleDbCommand(cmd_str, cnn);
          adapter.SelectCommand = cmd;
          adapter.Fill(dtb_k);
+         cnn.Close();
          grid_k.DataSource = dtb_k;
          lab_info.Text = dtb_k.Rows.Count.ToString();
          this.Refresh();
@@ -292,7 +293,7 @@ namespace CV_MONITOR
 
                         mys_cmd = new MySqlCommand(cmd_str, mys_cnn);
                         mys_cmd.Parameters.AddWithValue("@oddzial", odz ?? "");
-                        mys_cmd.Parameters.AddWithValue("@data", v_dat.ToShortDateString());
+                        mys_cmd.Parameters.AddWithValue("@data", v_dat.Date);
                         mys_cmd.Parameters.AddWithValue("@transakcja", tk);
                         mys_cmd.Parameters.AddWithValue("@dokument", tk_w);
                         mys_cmd.Parameters.AddWithValue("@opis_1", op2);
@@ -364,7 +365,7 @@ namespace CV_MONITOR
 
                         skl_cmd = new SqlCommand(cmd_str, skl_cnn);
                         skl_cmd.Parameters.AddWithValue("@oddzial", odz ?? "");
-                        skl_cmd.Parameters.AddWithValue("@data", v_dat.ToShortDateString());
+                        skl_cmd.Parameters.AddWithValue("@data", v_dat.Date);
                         skl_cmd.Parameters.AddWithValue("@transakcja", tk);
                         skl_cmd.Parameters.AddWithValue("@dokument", tk_w);
                         skl_cmd.Parameters.AddWithValue("@opis_1", op2);
@@ -516,7 +517,7 @@ namespace CV_MONITOR
                {
                   mys_adapter.Fill(dtb_3);
                }
-               catch { }
+               catch (Exception err) { if (log) { Moje_funkcje.zap_linia(log_pth, log_plk, "błąd odczytu SSZ_KOSZT: " + err.Message, 0); } }
             }
             mys_cnn.Close();
          }
@@ -533,7 +534,7 @@ namespace CV_MONITOR
                {
                   skl_adapter.Fill(dtb_3);
                }
-               catch { }
+               catch (Exception err) { if (log) { Moje_funkcje.zap_linia(log_pth, log_plk, "błąd odczytu SSZ_KOSZT: " + err.Message, 0); } }
             }
             skl_cnn.Close();
          }

@@ -53,6 +53,7 @@ namespace CV_MONITOR
 
             sda.SelectCommand = sCommand;
             sda.Fill(dstb);
+            sc1.Close();
             grid_k.DataSource = dstb;
             lab_info.Text = dstb.Rows.Count.ToString();
             this.Refresh();
@@ -143,9 +144,10 @@ namespace CV_MONITOR
                             if (ile == 0)
                             {
                                 sql = "INSERT INTO SSZ_DOKS (oddzial, data, rodzaj, dokument, transakcja, vin, typ_zak, typ_spr, nr_komis, wartosc, pozycja) VALUES (";
-                                sql += "@odz, '" + data.ToShortDateString() + "', @rodzaj, @dokument, @trans, @vin, @typ_zak, @typ_spr, " + nr_komis.ToString() + ", " + wart.ToString().Replace(",", ".") + ", " + pz.ToString() + ")";
+                                sql += "@odz, @data, @rodzaj, @dokument, @trans, @vin, @typ_zak, @typ_spr, " + nr_komis.ToString() + ", " + wart.ToString().Replace(",", ".") + ", " + pz.ToString() + ")";
                                 my_sel2 = new MySqlCommand(sql, conn);
                                 my_sel2.Parameters.AddWithValue("@odz", odz ?? "");
+                                my_sel2.Parameters.AddWithValue("@data", data.Date);
                                 my_sel2.Parameters.AddWithValue("@rodzaj", rodzaj);
                                 my_sel2.Parameters.AddWithValue("@dokument", dokument);
                                 my_sel2.Parameters.AddWithValue("@trans", trans);
@@ -183,9 +185,10 @@ namespace CV_MONITOR
                             if (ile == 0)
                             {
                                 sql = "INSERT INTO SSZ_DOKS (oddzial, data, rodzaj, dokument, transakcja, vin, typ_zak, typ_spr, nr_komis, wartosc, pozycja) VALUES (";
-                                sql += "@odz, '" + data.ToShortDateString() + "', @rodzaj, @dokument, @trans, @vin, @typ_zak, @typ_spr, " + nr_komis.ToString() + ", " + wart.ToString().Replace(",", ".") + ", " + pz.ToString() + ")";
+                                sql += "@odz, @data, @rodzaj, @dokument, @trans, @vin, @typ_zak, @typ_spr, " + nr_komis.ToString() + ", " + wart.ToString().Replace(",", ".") + ", " + pz.ToString() + ")";
                                 my_sel2 = new SqlCommand(sql, conn);
                                 my_sel2.Parameters.AddWithValue("@odz", odz ?? "");
+                                my_sel2.Parameters.AddWithValue("@data", data.Date);
                                 my_sel2.Parameters.AddWithValue("@rodzaj", rodzaj);
                                 my_sel2.Parameters.AddWithValue("@dokument", dokument);
                                 my_sel2.Parameters.AddWithValue("@trans", trans);

@@ -269,7 +269,7 @@ namespace CV_MONITOR
                     {
                         if (i % 10 == 0) { pbm.Value = (i+1); }
                         r = dt.Rows[i];
-                        kod_prod = r["kod_prod"].ToString();
+                        kod_prod = r["kod_prod"].ToString().Replace(",", ".").Replace("'", "`").Trim();
                         st = Convert.ToSingle(r["stan_akt"]);
                         if ((i % 50) == 0)
                         {
@@ -349,7 +349,7 @@ namespace CV_MONITOR
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
                         r = dt.Rows[i];
-                        kod_prod = r["kod_prod"].ToString();
+                        kod_prod = r["kod_prod"].ToString().Replace(",", ".").Replace("'", "`").Trim();
                         st = Convert.ToSingle(r["stan_akt"]);
 
                         if ((i % 50) == 0)

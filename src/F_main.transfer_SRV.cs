@@ -240,7 +240,7 @@ namespace CV_MONITOR
 
                             cmd_ms = new MySqlCommand(sql, cn_ms);
                             cmd_ms.Parameters.AddWithValue("@vin", vin.Replace("'", "`"));
-                            cmd_ms.Parameters.AddWithValue("@time_rej", time_rej.ToString());
+                            cmd_ms.Parameters.AddWithValue("@time_rej", time_rej);
                             cmd_ms.Parameters.AddWithValue("@odz", odz);
                             cmd_ms.Parameters.AddWithValue("@typ_zlec", wpr_typ.Replace("'", "`"));
                             cmd_ms.Parameters.AddWithValue("@uwagi", uwagi.Substring(0, Math.Min(200, uwagi.Length)));
@@ -485,7 +485,7 @@ namespace CV_MONITOR
 
                             cmd_ms = new SqlCommand(sql, cn_ms);
                             cmd_ms.Parameters.AddWithValue("@vin", vin.Replace("'", "`"));
-                            cmd_ms.Parameters.AddWithValue("@time_rej", time_rej.ToString());
+                            cmd_ms.Parameters.AddWithValue("@time_rej", time_rej);
                             cmd_ms.Parameters.AddWithValue("@odz", odz);
                             cmd_ms.Parameters.AddWithValue("@typ_zlec", wpr_typ.Replace("'", "`"));
                             cmd_ms.Parameters.AddWithValue("@uwagi", uwagi.Substring(0, Math.Min(200, uwagi.Length)));
@@ -830,6 +830,7 @@ namespace CV_MONITOR
                         }
                         catch
                         {
+                            ile_bl++;
                         }
                     }
                 }

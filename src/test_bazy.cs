@@ -31,7 +31,7 @@ namespace CV_MONITOR
                 cxn.Open();
                 for (int i = 0; i < indeksy.Length / 3; i++)
                 {
-                        zapytanie = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.STATISTICS WHERE index_name='" + indeksy[i, 1] + "'";
+                        zapytanie = "SELECT COUNT(*) FROM INFORMATION_SCHEMA.STATISTICS WHERE table_schema=DATABASE() AND index_name='" + indeksy[i, 1] + "'";
                         MySqlCommand cmd = new MySqlCommand(zapytanie, cxn);
                         ret = Convert.ToInt32(cmd.ExecuteScalar());
                         if (ret == 0)
